@@ -22,7 +22,7 @@ namespace DaldeDor.UI
          */
         public int GetSendSW(dynamic sample)
         {
-            return 0;
+            return (int)sample.SendSW;
         }
     }
 }

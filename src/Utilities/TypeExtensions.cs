@@ -51,5 +51,22 @@ namespace DaldeDor.UI.Utilities
             }
             return sizeBuilder.ToString();
         }
+
+        /// <summary>
+        /// Every index tuple of the array, in the order the array enumerates its elements (the last
+        /// dimension fastest), so new int[2,2] gives [0,0], [0,1], [1,0], [1,1].
+        /// </summary>
+        public static IEnumerable<int[]> Indices(this Array array)
+        {
+            for (var i = 0; i < array.Length; i++)
+            {
+                var index = new int[array.Rank];
+                for (int dimension = array.Rank - 1, rest = i; dimension >= 0; rest /= array.GetLength(dimension), dimension--)
+                {
+                    index[dimension] = array.GetLowerBound(dimension) + rest % array.GetLength(dimension);
+                }
+                yield return index;
+            }
+        }
     }
 }

@@ -89,7 +89,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
 
         private readonly Dictionary<string, (GetMemberBinder getter, SetMemberBinder setter)> _binderCache = new();
         private readonly Dictionary<string, int[]> _indexerCache = new();
-        private readonly ObjectAccessor _accessor;
+        private ObjectAccessor _accessor;
         private readonly Dictionary<string, TypeInspectionData> propertyMap;
 
         /// <summary>
@@ -392,11 +392,12 @@ namespace DaldeDor.UI.Descriptors.Dynamic
         }
         /// <summary>
         /// Deserializes into the runtime type of the current source and replaces Source with the
-        /// new object.
+        /// new object, which later reads and writes through this item reach.
         /// </summary>
         public void Load(string value)
         {
             this.Source = JsonSerializer.Deserialize(value, Source!.GetType());
+            _accessor = ObjectAccessor.Create(Source!);
         }
 
         #endregion

@@ -92,7 +92,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
             Action<TTarget, TProperty?>? setter,
             Attribute[]? attributes) : base(propertyName, typeof(TTarget), typeof(TProperty),
                 component => getter((TTarget)component),
-                (component, value) => setter?.Invoke((TTarget)component, (TProperty)value!),
+                setter == null ? null : (component, value) => setter((TTarget)component, (TProperty)value!),
                 attributes
             )
         {
@@ -116,7 +116,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
             Action<TTarget, object?>? setter,
             Attribute[]? attributes) : base(propertyName, typeof(TTarget), propertyType,
                 component => getter((TTarget)component),
-                (component, value) => setter?.Invoke((TTarget)component, value),
+                setter == null ? null : (component, value) => setter((TTarget)component, value),
                 attributes
             )
         {

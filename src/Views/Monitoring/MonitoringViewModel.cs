@@ -1,12 +1,14 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DaldeDor.Interfaces;
+using DaldeDor.UI.Extensions;
 using DaldeDor.UI.Models.Logging;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using System.Windows.Data;
 
 namespace DaldeDor.UI.Views.Monitoring
 {
@@ -49,6 +51,22 @@ namespace DaldeDor.UI.Views.Monitoring
         public void Dispose()
         {
             disposables.Dispose();
+        }
+
+        /// <summary>
+        /// Filters the default view of Stats with FilterStats, and feeds the unit's messages, events
+        /// and stats snapshots into the lists on the dispatcher until Dispose.
+        /// </summary>
+        private void InitializeMonitoring()
+        {
+            StatsCollectionView = CollectionViewSource.GetDefaultView(Stats);
+            StatsCollectionView.Filter = FilterStats;
+            disposables.Add(monitoringUnit.Messages.ObserveOn(DispatcherScheduler.Current)
+                .Subscribe(message => Histories.Add(MakeLog(message))));
+            disposables.Add(monitoringUnit.Events.ObserveOn(DispatcherScheduler.Current)
+                .Subscribe(eventLog => EventLogs.Add(MakeEvent(eventLog))));
+            disposables.Add(monitoringUnit.Stats.ObserveOn(DispatcherScheduler.Current)
+                .Subscribe(stats => Stats.Update(stats)));
         }
 
         /// <summary>

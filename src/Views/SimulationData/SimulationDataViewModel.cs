@@ -61,19 +61,27 @@ namespace DaldeDor.UI.Views.SimulationData
             try
             {
 
-                // When Encode returns false nothing is written, the stream stays open and the
-                // returned task never completes.
+                // When Encode returns false nothing is written; the catch below closes the stream
+                // and fails the task.
                 if (serializer.Encode(_source.Source, out var buffer))
                 {
-                    // The flush runs only when the write completed; the stream is disposed and the
-                    // task completed either way, so a write or flush fault does not reach the
-                    // caller.
-                    result.WriteAsync(buffer.AsMemory()).AsTask().ContinueWith(v => v.IsCompleted ? result.FlushAsync() : v).Unwrap().ContinueWith(v =>
+                    // The flush runs only when the write succeeded; the stream is disposed either
+                    // way, and a write, flush or close fault ends the task with its error.
+                    result.WriteAsync(buffer.AsMemory()).AsTask().ContinueWith(v => v.IsCompletedSuccessfully ? result.FlushAsync() : v).Unwrap().ContinueWith(v =>
                     {
-                        result.Dispose();
-                        tcs.TrySetResult();
+                        try
+                        {
+                            result.Dispose();
+                            v.GetAwaiter().GetResult();
+                            tcs.TrySetResult();
+                        }
+                        catch (Exception e)
+                        {
+                            tcs.TrySetException(e);
+                        }
                     });
-                }   
+                }
+                else throw new InvalidOperationException($"{Type?.Name} cannot be written as binary data.");
             }
             catch (Exception e)
             {
