@@ -90,6 +90,9 @@ namespace DaldeDor.UI
             // call stack. Siblings are visited in reverse push order.
             Stack<(object value, string path)> nodesToVisit = new();
             nodesToVisit.Push((sample, ""));
+            // The path each object was last walked at. The stack finishes a node's subtree before
+            // its siblings, so an object met again below that path is a cycle and is not walked.
+            Dictionary<object, string> walked = new(ReferenceEqualityComparer.Instance);
 
             while (nodesToVisit.Count > 0)
             {
@@ -99,6 +102,9 @@ namespace DaldeDor.UI
                 // further.
                 if (value == null)
                     continue;
+                if (walked.TryGetValue(value, out var walkedPath) && (walkedPath == "" || path.StartsWith(walkedPath + ".")))
+                    continue;
+                walked[value] = path;
                 // 아이템이 배열인지 확인하고 처리
                 if (value is Array arrayValue)
                 {
@@ -160,7 +166,8 @@ namespace DaldeDor.UI
 
                     if (obj is not null)
                     {
-                        foreach (var propertyItem in obj.GetPropertyMembers(publicInstance))
+                        // Indexers take arguments, so they are no members to walk.
+                        foreach (var propertyItem in obj.GetPropertyMembers(publicInstance).Where(m => m is not PropertyInfo p || p.GetIndexParameters().Length == 0))
                         {
                             // The declared type reported by GetActualType is used, not the runtime
                             // type of the value.

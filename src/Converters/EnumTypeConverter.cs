@@ -35,7 +35,7 @@ public class EnumTypeConverter : EnumConverter
 
         // Without a description the name and number are shown, e.g. a member Red with value 2
         // gives "Red(2)".
-        return $"{value}({(int)value})";
+        return $"{value}({Convert.ChangeType(value, Enum.GetUnderlyingType(EnumType))})";
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ public class StringCaseConverter : MarkupConverterExtension<StringCaseConverter>
     }
     public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        var text = value.ToString();
+        var text = value?.ToString() ?? string.Empty;
         // Anything other than Upper lowercases; since Upper is the enum's first member it is also
         // the value when TargetCase is never set.
         return TargetCase switch

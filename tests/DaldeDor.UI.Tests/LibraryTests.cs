@@ -28,6 +28,18 @@ public class ExtendedByInstance
     public int Value { get; set; }
 }
 
+public enum Level : byte
+{
+    Low,
+    High
+}
+
+public class Node
+{
+    public Node? Next { get; set; }
+    public List<Header> Items { get; set; } = [new()];
+}
+
 public class LibraryTests
 {
     [Fact]
@@ -92,6 +104,7 @@ public class LibraryTests
         Assert.Equal(Mode.Auto, converter.ConvertFromString("Automatic mode"));
         Assert.Equal(Mode.Manual, converter.ConvertFromString("Manual"));
         Assert.Null(converter.ConvertFrom(null, null, 1));
+        Assert.Equal("High(1)", new EnumTypeConverter(typeof(Level)).ConvertToString(Level.High));
     }
 
     [Fact]
@@ -117,10 +130,20 @@ public class LibraryTests
         Assert.True(DynamicPropertyCache.Release(byInstance));
         Assert.Null(TypeDescriptor.GetProperties(byInstance)["Label"]);
         Assert.False(DynamicPropertyCache.Release(byInstance));
+        Assert.True(DynamicPropertyManager.CreateProperty<ExtendedByInstance>("Raw", typeof(int), e => e.Value, null).IsReadOnly);
+
+        // An equal but distinct object gets its own properties.
+        var first = new Pair();
+        var twin = new Pair();
+        DynamicPropertyCache.Get(first, _ => { });
+        DynamicPropertyCache.Get(twin, manager => manager.Properties.Add(
+            DynamicPropertyManager.CreateProperty<Pair, int>("Next", p => p.Left + 1)));
+        Assert.Equal(1, TypeDescriptor.GetProperties(twin)["Next"]!.GetValue(twin));
+        Assert.Null(TypeDescriptor.GetProperties(first)["Next"]);
     }
 
     [Fact]
-    public void TypePath_PutsEachNodeUnderItsParent()
+    public async Task TypePath_PutsEachNodeUnderItsParent()
     {
         var paths = TypeInspector.GetTypePath(new Fleet());
 
@@ -137,5 +160,12 @@ public class LibraryTests
         Assert.Same(units.Childrens, unit.Parent);
         Assert.Equal("Units.[0,1].Size", unit.Childrens["Size"].PropertyPath);
         Assert.True(unit.Childrens["Size"].isPrimitve);
+
+        // A reference back to an object being walked is listed but not walked again; indexers are no members.
+        var node = new Node();
+        node.Next = node;
+        paths = await Task.Run(() => TypeInspector.GetTypePath(node)).WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Empty(paths["Next"].Childrens);
+        Assert.Equal(["Capacity", "Count"], paths["Items"].Childrens.Keys.Order());
     }
 }

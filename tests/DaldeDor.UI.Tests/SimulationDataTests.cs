@@ -41,6 +41,11 @@ public class JsonSample
     public double[] Values { get; set; } = [0, 0];
 }
 
+public record Pair
+{
+    public int Left { get; set; }
+}
+
 public class TextSample
 {
     public string Text { get; set; } = "no fixed size";
@@ -87,6 +92,19 @@ public class SimulationDataTests
         var cells = grid.GetProperties();
         Assert.Equal(["[0,0]", "[0,1]", "[0,2]", "[1,0]", "[1,1]", "[1,2]"], cells.Cast<PropertyDescriptor>().Select(cell => cell.Name));
         Assert.Equal(6, cells["[1,2]"]!.GetValue(grid.GetPropertyOwner(null)));
+
+        // Members and elements that hold null read as null.
+        var empty = new DynamicItem(new Sample { Header = null!, Grid = null! });
+        var emptyRows = empty.GetProperties();
+        Assert.Null(emptyRows["Header"]!.GetValue(empty));
+        Assert.Null(emptyRows["Grid"]!.GetValue(empty));
+        Assert.Null(new DynamicItem(new Header[1])["[0]"]);
+        var units = MultiDimensionalArray.GetInstance(new Header[1]);
+        Assert.Null(units.GetProperties()["[0]"]!.GetValue(units.GetPropertyOwner(null)));
+
+        var sendSW = new DynamicObjectPropertyDescriptor("SendSW", typeof(int), []);
+        Assert.Equal(5, sendSW.GetValue(new Header()));
+        Assert.Null(sendSW.GetValue(empty));
     }
 
     [Fact]
@@ -114,6 +132,24 @@ public class SimulationDataTests
         cell.SetValue(grid.GetPropertyOwner(cell), 40);
         Assert.Equal(40, sample.Grid[1, 0]);
         Assert.True(cellChanged);
+
+        // A whole nested object is replaced through the indexer; members are set and read through dynamic syntax.
+        var replacement = new Header();
+        viewModel.Source["Header"] = replacement;
+        Assert.Same(replacement, sample.Header);
+        dynamic dynamicItem = new DynamicItem(new Sample { Header = null! });
+        dynamicItem.Flags = (byte)6;
+        Assert.Equal((byte)6, dynamicItem.Flags);
+        Assert.Null(dynamicItem.Header);
+
+        // Equal objects have their own wrappers, and a disposed wrapper is not handed out again.
+        var first = new Pair();
+        var twin = new Pair();
+        var firstItem = DynamicItem.GetInstance(first);
+        DynamicItem.GetInstance(twin)["Left"] = 2;
+        Assert.Equal(0, first.Left);
+        firstItem.Dispose();
+        Assert.NotSame(firstItem, DynamicItem.GetInstance(first));
     }
 
     [Fact]

@@ -17,9 +17,9 @@ namespace DaldeDor.UI.Descriptors.Dynamic
     public class DynamicItem : DynamicObject, ICustomTypeDescriptor, IDisposable
     {
         /// <summary>
-        /// Keyed by the source object's own equality, so equal sources share one wrapper.
+        /// Keyed by reference, so each source object has its own wrapper, even when it equals another.
         /// </summary>
-        private static readonly Dictionary<object, DynamicItem> _instanceCache = new();
+        private static readonly Dictionary<object, DynamicItem> _instanceCache = new(ReferenceEqualityComparer.Instance);
         private static readonly Dictionary<Type, TypeConverterAttribute?> _converterCache = new();
 
         static DynamicItem()
@@ -66,11 +66,8 @@ namespace DaldeDor.UI.Descriptors.Dynamic
         {
             get => GetValue(key);
 
-            set
-            {
-                SetValue(key, value);
-                OnPropertyChanged(key);
-            }
+            // SetValue raises PropertyChanged.
+            set => SetValue(key, value);
         }
 
         /// <summary>
@@ -144,12 +141,12 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                     // The element's path must have the same form as its indexer key, such as
                     // "[0,1]".
                     var _value = _array.GetValue(_indexerCache[propertyPath]);
-                    value = property.PropertyType.checkPrimitive() ? _value : GetInstance(_value!);
+                    value = property.PropertyType.checkPrimitive() || _value == null ? _value : GetInstance(_value);
                 }
                 else
                 {
                     value = _accessor[propertyPath];
-                    if (property.isPrimitve == false)
+                    if (property.isPrimitve == false && value != null)
                     {
                         var _value = GetInstance(_accessor[propertyPath]!);
                         if (_value != null)
@@ -164,8 +161,8 @@ namespace DaldeDor.UI.Descriptors.Dynamic
         }
 
         /// <summary>
-        /// Raises PropertyChanged even when the path is not in the map. For non-primitive members,
-        /// the value is forwarded to the wrapper of the current member under the same path.
+        /// Raises PropertyChanged even when the path is not in the map. A non-primitive member is
+        /// replaced by the value, or by the object it wraps when it is a DynamicItem.
         /// </summary>
         private void SetValue(string propertyPath, object? value)
         {
@@ -183,11 +180,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                 }
                 else
                 {
-                    var _value = GetInstance(_accessor[propertyPath]!);
-                    if (_value != null)
-                    {
-                        _value[propertyPath] = value;
-                    }
+                    _accessor[propertyPath] = value is DynamicItem item ? item.Source : value;
                 }
             }
             OnPropertyChanged(propertyPath);
@@ -195,12 +188,12 @@ namespace DaldeDor.UI.Descriptors.Dynamic
 
         #region [TryGet/TrySet]
         /// <summary>
-        /// A null value counts as not found, because the base call returns false.
+        /// A member that holds null is found, with a null result; an unknown name is not found.
         /// </summary>
         public override bool TryGetMember(GetMemberBinder binder, out object? result)
         {
             result = GetValue(binder.Name);
-            if (result != null)
+            if (result != null || propertyMap.ContainsKey(binder.Name))
             {
                 return true;
             }
@@ -211,12 +204,12 @@ namespace DaldeDor.UI.Descriptors.Dynamic
         }
 
         /// <summary>
-        /// The base call returns false, so the result does not report whether the write happened.
+        /// True when the member is in the map, so the write happened.
         /// </summary>
         public override bool TrySetMember(SetMemberBinder binder, object? value)
         {
             SetValue(binder.Name, value);
-            return base.TrySetMember(binder, value);
+            return propertyMap.ContainsKey(binder.Name);
         }
         #endregion
 
@@ -254,7 +247,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                          {
                              arttibuteList.Add(new DisplayAttribute()
                              {
-                                 Description = "Array Length : " + ((Array)_accessor[property.PropertyPath]!).ToStringArraySize(),
+                                 Description = "Array Length : " + ((Array?)_accessor[property.PropertyPath])?.ToStringArraySize(),
                              });
                              propertyType = typeof(MultiDimensionalArray);
                          }
@@ -404,8 +397,10 @@ namespace DaldeDor.UI.Descriptors.Dynamic
 
         public void Dispose()
         {
-            // Releases the descriptors cached for this source.
+            // Releases the descriptors cached for this source, and the source's wrapper when it is this one.
             DynamicPropertyCache.Release(Source!);
+            if (_instanceCache.TryGetValue(Source!, out var item) && item == this)
+                _instanceCache.Remove(Source!);
         }
     }
 }

@@ -50,10 +50,10 @@ public class DynamicObjectPropertyDescriptor : PropertyDescriptor
     public override bool IsReadOnly { get { return false; } }
 
     /// <summary>
-    /// If the component is not a DynamicObject, or it lacks the member, the component itself is
-    /// returned rather than null.
+    /// A dynamic component that lacks the member gives null; any other component is read by member
+    /// name through FastMember, as SetValue writes it.
     /// </summary>
-    public override object GetValue(object component)
+    public override object? GetValue(object component)
     {
         if (component is DynamicObject dyn)
         {
@@ -63,15 +63,15 @@ public class DynamicObjectPropertyDescriptor : PropertyDescriptor
             }
         }
 
-        return component;
+        return component is DynamicObject ? null : ObjectAccessor.Create(component)[PropertyPath];
     }
 
     public override void SetValue(object component, object value)
     {
         if (component is DynamicObject dyn)
         {
-            // The result of TrySetMember is not checked.
-            dyn.TrySetMember(SetMemberBinder, value);
+            if (!dyn.TrySetMember(SetMemberBinder, value))
+                throw new InvalidOperationException($"{PropertyPath} cannot be set on {component.GetType().Name}.");
             return;
         }
         

@@ -9,16 +9,20 @@ public class DynamicPropertyCache
     /// </summary>
     private static readonly ConcurrentDictionary<Type, DynamicPropertyManager> TypeCache = new ConcurrentDictionary<Type, DynamicPropertyManager>();
     
-    private static readonly ConcurrentDictionary<object, DynamicPropertyManager> InstanceCache = new ConcurrentDictionary<object, DynamicPropertyManager>();
+    private static readonly ConcurrentDictionary<object, DynamicPropertyManager> InstanceCache = new ConcurrentDictionary<object, DynamicPropertyManager>(ReferenceEqualityComparer.Instance);
 
     public static DynamicPropertyManager Get(Type type)
     {
-        if (!TypeCache.TryGetValue(type, out var manager))
+        // One caller at a time creates, so no second manager is registered and lost.
+        lock (TypeCache)
         {
-            manager = new DynamicPropertyManager(type);
-            TypeCache.TryAdd(type, manager);
+            if (!TypeCache.TryGetValue(type, out var manager))
+            {
+                manager = new DynamicPropertyManager(type);
+                TypeCache.TryAdd(type, manager);
+            }
+            return manager;
         }
-        return manager;
     }
     
     public static bool Release(Type type)
@@ -37,13 +41,16 @@ public class DynamicPropertyCache
     /// </summary>
     public static DynamicPropertyManager Get(object instance,Action<DynamicPropertyManager> initialize)
     {
-        if (!InstanceCache.TryGetValue(instance, out var manager))
+        lock (InstanceCache)
         {
-            manager = new DynamicPropertyManager(instance);
-            InstanceCache.TryAdd(instance, manager);
-            initialize.Invoke(manager);
+            if (!InstanceCache.TryGetValue(instance, out var manager))
+            {
+                manager = new DynamicPropertyManager(instance);
+                InstanceCache.TryAdd(instance, manager);
+                initialize.Invoke(manager);
+            }
+            return manager;
         }
-        return manager;
     }
     
     /// <summary>

@@ -28,7 +28,7 @@ namespace DaldeDor.UI.Views.SimulationData
         /// <summary>
         /// Target type for JSON and binary loading; null until Source wraps an object.
         /// </summary>
-        private Type? Type => _source.Source?.GetType();
+        private Type? Type => _source?.Source?.GetType();
         
         [ObservableProperty]
         private bool _isReadOnly;
