@@ -69,7 +69,7 @@ public class LibraryTests
         var header = new Header { SendSW = 12 };
 
         Assert.Equal(12, typeUtil.GetSendSW(header));
-        Assert.Equal(12, typeUtil.GetSendSW(DynamicItem.GetInstance(header)));
+        Assert.Equal(12, typeUtil.GetSendSW(DynamicItem.GetInstance(header)!));
     }
 
     [Fact]

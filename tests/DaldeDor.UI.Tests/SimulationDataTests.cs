@@ -145,8 +145,8 @@ public class SimulationDataTests
         // Equal objects have their own wrappers, and a disposed wrapper is not handed out again.
         var first = new Pair();
         var twin = new Pair();
-        var firstItem = DynamicItem.GetInstance(first);
-        DynamicItem.GetInstance(twin)["Left"] = 2;
+        var firstItem = DynamicItem.GetInstance(first)!;
+        DynamicItem.GetInstance(twin)!["Left"] = 2;
         Assert.Equal(0, first.Left);
         firstItem.Dispose();
         Assert.NotSame(firstItem, DynamicItem.GetInstance(first));

@@ -71,10 +71,12 @@ namespace DaldeDor.UI.Descriptors.Dynamic
         }
 
         /// <summary>
-        /// Wrappers created here have no parent.
+        /// Wrappers created here have no parent. A null source has no wrapper, so the result is null.
         /// </summary>
-        public static DynamicItem GetInstance(object source)
+        public static DynamicItem? GetInstance(object? source)
         {
+            if (source == null)
+                return null;
             if (_instanceCache.TryGetValue(source, out var item) == false)
             {
                 item = new DynamicItem(source);
@@ -141,12 +143,12 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                     // The element's path must have the same form as its indexer key, such as
                     // "[0,1]".
                     var _value = _array.GetValue(_indexerCache[propertyPath]);
-                    value = property.PropertyType.checkPrimitive() || _value == null ? _value : GetInstance(_value);
+                    value = property.PropertyType.checkPrimitive() ? _value : GetInstance(_value!);
                 }
                 else
                 {
                     value = _accessor[propertyPath];
-                    if (property.isPrimitve == false && value != null)
+                    if (property.isPrimitve == false)
                     {
                         var _value = GetInstance(_accessor[propertyPath]!);
                         if (_value != null)

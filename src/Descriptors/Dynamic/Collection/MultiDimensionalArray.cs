@@ -111,9 +111,9 @@ public class MultiDimensionalArray : ICustomTypeDescriptor
             {
                 value = array.GetValue(_indices);
             }
-            // A non-array instance or a null element yields null; when checkPrimitive is false for the
-            // element type the value goes through DynamicItem.GetInstance before returning.
-            return PropertyType!.checkPrimitive() || value == null ? value : DynamicItem.GetInstance(value);
+            // A non-array instance yields null; when checkPrimitive is false for the element type
+            // the value goes through DynamicItem.GetInstance before returning.
+            return PropertyType!.checkPrimitive() ? value : DynamicItem.GetInstance(value);
         }
 
         public override void SetValue(object? instance, object? value)
