@@ -57,13 +57,10 @@ public class DynamicObjectPropertyDescriptor : PropertyDescriptor
     {
         if (component is DynamicObject dyn)
         {
-            if (dyn.TryGetMember(GetMemberBinder, out var result))
-            {
-                return result;
-            }
+            return dyn.TryGetMember(GetMemberBinder, out var result) ? result : null;
         }
 
-        return component is DynamicObject ? null : ObjectAccessor.Create(component)[PropertyPath];
+        return ObjectAccessor.Create(component)[PropertyPath];
     }
 
     public override void SetValue(object component, object value)
