@@ -155,19 +155,19 @@ namespace DaldeDor.UI
                 // 아이템이 클래스인지 확인하고 처리
                 else
                 {
-                    Type? obj = value.GetType();
+                    Type? type = value.GetType();
                     // 배열이면 arrayType으로 바꿔줌.
-                    if (obj.IsArray)
+                    if (type.IsArray)
                     {
                         // Never reached, because arrays are handled by the branch above. It is
-                        // kept so that obj always names a non-array type.
-                        obj = obj.GetElementType();
+                        // kept so that type always names a non-array type.
+                        type = type.GetElementType();
                     }
 
-                    if (obj is not null)
+                    if (type is not null)
                     {
                         // Indexers take arguments, so they are no members to walk.
-                        foreach (var propertyItem in obj.GetPropertyMembers(publicInstance).Where(m => m is not PropertyInfo p || p.GetIndexParameters().Length == 0))
+                        foreach (var propertyItem in type.GetPropertyMembers(publicInstance).Where(m => m is not PropertyInfo p || p.GetIndexParameters().Length == 0))
                         {
                             // The declared type reported by GetActualType is used, not the runtime
                             // type of the value.

@@ -16,9 +16,9 @@ public class CharToStringConverter : MarkupExtension, IValueConverter
             CharLength = chars.Length;
             return new string(chars);
         }
-        else if (value is string _string)
+        else if (value is string text)
         {
-            return _string;
+            return text;
         }
         return "";
     }

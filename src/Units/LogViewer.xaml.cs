@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DaldeDor.UI.Units
 {
     /// <summary>
-    /// LogView.xaml에 대한 상호 작용 논리
+    /// LogViewer.xaml에 대한 상호 작용 논리
     /// </summary>    
     public partial class LogViewer : ItemsControl
     {

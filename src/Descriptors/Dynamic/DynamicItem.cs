@@ -106,12 +106,12 @@ namespace DaldeDor.UI.Descriptors.Dynamic
             {
                 if (property.TargetType.IsArray)
                 {
-                    if (source is Array _array)
+                    if (source is Array array)
                     {
-                        var indexes = _array.Indices().ToArray();
+                        var indexes = array.Indices().ToArray();
                         // Entry i of indexes belongs to element i. The keys are rewritten for
                         // every array-typed entry in the map.
-                        for (int i = 0, j = _array.Length; i < j; i++)
+                        for (int i = 0, j = array.Length; i < j; i++)
                         {
                             var indexer = indexes[i];
                             var indexerName = $"[{string.Join(',', indexer)}]";
@@ -138,22 +138,22 @@ namespace DaldeDor.UI.Descriptors.Dynamic
             {
                 if (property.TargetType.IsArray)
                 {
-                    if (this.Source is not Array _array)
+                    if (this.Source is not Array array)
                         return null;
                     // The element's path must have the same form as its indexer key, such as
                     // "[0,1]".
-                    var _value = _array.GetValue(_indexerCache[propertyPath]);
-                    value = property.PropertyType.checkPrimitive() ? _value : GetInstance(_value!);
+                    var element = array.GetValue(_indexerCache[propertyPath]);
+                    value = property.PropertyType.checkPrimitive() ? element : GetInstance(element!);
                 }
                 else
                 {
                     value = _accessor[propertyPath];
                     if (property.isPrimitve == false)
                     {
-                        var _value = GetInstance(_accessor[propertyPath]!);
-                        if (_value != null)
+                        var item = GetInstance(_accessor[propertyPath]!);
+                        if (item != null)
                         {
-                            value = _value;
+                            value = item;
                         }
                     }
                 }
@@ -172,9 +172,9 @@ namespace DaldeDor.UI.Descriptors.Dynamic
             {
                 if (property.TargetType.IsArray)
                 {
-                    if (this.Source is not Array _array)
+                    if (this.Source is not Array array)
                         return;
-                    _array.SetValue(value, _indexerCache[propertyPath]);
+                    array.SetValue(value, _indexerCache[propertyPath]);
                 }
                 else if (property.isPrimitve)
                 {
@@ -230,7 +230,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                  {
                      // A new list for each member so that attributes added for one member do not
                      // carry over to the next.
-                     List<Attribute> arttibuteList = new(attributes ?? Array.Empty<Attribute>());
+                     List<Attribute> attributeList = new(attributes ?? Array.Empty<Attribute>());
                      var propertyType = property.PropertyType;
 
 
@@ -240,14 +240,14 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                          // shown as MultiDimensionalArray, with their size in the description.
                          if (property.PropertyType == typeof(char[]))
                          {
-                             arttibuteList.Add(new PropertyGridEditorAttribute()
+                             attributeList.Add(new PropertyGridEditorAttribute()
                              {
                                  TemplateKey = "CharArrayEditTemplate"
                              });
                          }
                          else
                          {
-                             arttibuteList.Add(new DisplayAttribute()
+                             attributeList.Add(new DisplayAttribute()
                              {
                                  Description = "Array Length : " + ((Array?)_accessor[property.PropertyPath])?.ToStringArraySize(),
                              });
@@ -263,7 +263,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
 
                      if (property.PropertyType.IsEnum)
                      {
-                         arttibuteList.Add(GetTypeConverter(property.PropertyType)!);
+                         attributeList.Add(GetTypeConverter(property.PropertyType)!);
                      }
 
                      // Reads and writes go through the cached binders, so grid edits pass through
@@ -280,9 +280,9 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                              if (component.TryGetMember(_binderCache[property.PropertyPath].getter, out var value))
                              {
                                  // 배열이면 MultiDimensionalArray 객체로 변환
-                                 if (value is Array _array && _array.GetType() != typeof(char[]))
+                                 if (value is Array array && array.GetType() != typeof(char[]))
                                  {
-                                     return MultiDimensionalArray.GetInstance(_array);
+                                     return MultiDimensionalArray.GetInstance(array);
                                  }
                                  else
                                      return value;
@@ -293,7 +293,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                          {
                              component?.TrySetMember(_binderCache[property.PropertyPath].setter, value);
                          },
-                                 arttibuteList.ToArray()
+                                 attributeList.ToArray()
                              ));
 
                      manager.Properties.Add(descriptor);

@@ -53,7 +53,7 @@ namespace DaldeDor.UI.Views.SimulationData
         }
         public Task SaveBinary(string path, int align = 0)
         {
-            var result = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read, 4096, true);
+            var stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read, 4096, true);
             // Continuations run asynchronously so awaiting callers do not resume inside the
             // stream's dispose continuation.
             var tcs = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -67,11 +67,11 @@ namespace DaldeDor.UI.Views.SimulationData
                 {
                     // The flush runs only when the write succeeded; the stream is disposed either
                     // way, and a write, flush or close fault ends the task with its error.
-                    result.WriteAsync(buffer.AsMemory()).AsTask().ContinueWith(v => v.IsCompletedSuccessfully ? result.FlushAsync() : v).Unwrap().ContinueWith(v =>
+                    stream.WriteAsync(buffer.AsMemory()).AsTask().ContinueWith(v => v.IsCompletedSuccessfully ? stream.FlushAsync() : v).Unwrap().ContinueWith(v =>
                     {
                         try
                         {
-                            result.Dispose();
+                            stream.Dispose();
                             v.GetAwaiter().GetResult();
                             tcs.TrySetResult();
                         }
@@ -86,7 +86,7 @@ namespace DaldeDor.UI.Views.SimulationData
             catch (Exception e)
             {
                 tcs.TrySetException(e);
-                result.Dispose();
+                stream.Dispose();
             }
 
             return tcs.Task;
