@@ -134,7 +134,7 @@ namespace DaldeDor.UI
                         if (inspectionResult is { Result: true, Value: not null } )
                         {
                             add.SetParent(inspectionResult.Value);
-                            inspectionResult.Value!.Childrens[k] = add;
+                            inspectionResult.Value.Childrens[k] = add;
                         }
                         else
                         {
@@ -191,7 +191,7 @@ namespace DaldeDor.UI
                             if (inspectionResult is { Result: true, Value: not null })
                             {
                                 add.SetParent(inspectionResult.Value);
-                                inspectionResult.Value!.Childrens[propertyItem.Name] = add;
+                                inspectionResult.Value.Childrens[propertyItem.Name] = add;
                             }
                             else
                             {

@@ -17,7 +17,7 @@ public class StringCaseConverter : MarkupConverterExtension<StringCaseConverter>
         {
             StringCase.Upper => text.ToUpper(),
             _ => text.ToLower(),
-        } as object;
+        };
     }
 
     public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

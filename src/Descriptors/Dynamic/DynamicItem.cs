@@ -143,14 +143,14 @@ namespace DaldeDor.UI.Descriptors.Dynamic
                     // The element's path must have the same form as its indexer key, such as
                     // "[0,1]".
                     var element = array.GetValue(_indexerCache[propertyPath]);
-                    value = property.PropertyType.checkPrimitive() ? element : GetInstance(element!);
+                    value = property.PropertyType.checkPrimitive() ? element : GetInstance(element);
                 }
                 else
                 {
                     value = _accessor[propertyPath];
                     if (property.isPrimitve == false)
                     {
-                        var item = GetInstance(_accessor[propertyPath]!);
+                        var item = GetInstance(_accessor[propertyPath]);
                         if (item != null)
                         {
                             value = item;
@@ -320,7 +320,7 @@ namespace DaldeDor.UI.Descriptors.Dynamic
             }
             var parentPath = name.Substring(0, index);
 
-            var parent = GetInstance(_accessor[parentPath]!);
+            var parent = GetInstance(_accessor[parentPath]);
 
             return parent ?? (this);
         }

@@ -36,13 +36,13 @@ public static class MemberExtensions
     public static void SetValue(this MemberInfo member, object obj, object value)
     {
         // Members that are neither a property nor a field are ignored without error.
-        if (member is PropertyInfo)
+        if (member is PropertyInfo property)
         {
-            ((PropertyInfo)member).SetValue(obj, value);
+            property.SetValue(obj, value);
         }
-        if (member is FieldInfo)
+        if (member is FieldInfo field)
         {
-            ((FieldInfo)member).SetValue(obj, value);
+            field.SetValue(obj, value);
         }
     }
 
@@ -51,13 +51,13 @@ public static class MemberExtensions
     /// </summary>
     public static object GetValue(this MemberInfo member, object source)
     {
-        if (member is PropertyInfo)
+        if (member is PropertyInfo property)
         {
-            return ((PropertyInfo)member).GetValue(source, null);
+            return property.GetValue(source, null);
         }
-        else if (member is FieldInfo)
+        else if (member is FieldInfo field)
         {
-            return ((FieldInfo)member).GetValue(source);
+            return field.GetValue(source);
         }
         // Unlike SetValue, any other member kind throws here.
         throw new Exception("Property must be of type FieldInfo or PropertyInfo");

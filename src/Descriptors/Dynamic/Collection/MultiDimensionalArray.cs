@@ -9,7 +9,7 @@ public class MultiDimensionalArray : ICustomTypeDescriptor
     /// Keyed by array reference, so each array instance maps to one wrapper; entries are only
     /// added, never removed.
     /// </summary>
-    private static readonly System.Collections.Generic.Dictionary<Array, MultiDimensionalArray> _instanceCache = new();
+    private static readonly Dictionary<Array, MultiDimensionalArray> _instanceCache = new();
     /// <summary>
     /// caching all instance
     /// </summary>
